@@ -95,7 +95,7 @@ namespace CrazyRussianSisyphus
                 }
 
                 string currentSceneName = SceneManager.GetActiveScene().name;
-                if (currentSceneName == targetSceneName)
+                if (bundle != null && currentSceneName == targetSceneName)
                 {
                     GameObject voiceDelayer = GameObject.Find("Main Section/9 - Boss Arena/Boss Stuff(Clone)/PrimeIntro/SisyphusPrimeIntro/VoiceDelayer");
                     if (voiceDelayer != null)
@@ -185,7 +185,7 @@ namespace CrazyRussianSisyphus
 
                 foreach (Material mat in materials)
                 {
-                    if (mat.name == "SisyHead3 (Instance)" || mat.name == "SisyHead2 (Instance)" || mat.name == "SisyHead2" || mat.name == "SisyHead3")
+                    if (bundle != null && (mat.name == "SisyHead3 (Instance)" || mat.name == "SisyHead2 (Instance)" || mat.name == "SisyHead2" || mat.name == "SisyHead3"))
                     {
                         // Fetched from the bundle for each matching material on every pass; the
                         // inequality check only avoids a redundant assignment.

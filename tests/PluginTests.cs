@@ -1,4 +1,6 @@
 using System.Linq;
+using System.Reflection;
+using CrazyRussianSisyphus;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -95,5 +97,12 @@ public class PluginTests
 
         Assert.All(heads, head => Assert.Equal("sisyphusheadfriend3", head.mainTexture.name));
         Assert.Equal("own", other.mainTexture.name);
+
+        // A bundle that failed to load leaves the head and the cutscene voices as they are.
+        var unloaded = Host.Load();
+        typeof(CrazyRussianSisyphusPlugin).GetField("bundle", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(unloaded, null);
+        var fight = BossFight.Build(unloaded.targetSceneName);
+        Host.Frame(unloaded, 1f / 60f);
+        Assert.Equal(new[] { "sisyhead", "sp_intro" }, new[] { fight.Head.mainTexture.name, fight.Intro.clip.name });
     }
 }
