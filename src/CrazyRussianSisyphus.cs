@@ -162,10 +162,10 @@ namespace CrazyRussianSisyphus
                             {
                                 if (audioSource.clip != null && audioSource.clip.name == "sp_keepthemcoming")
                                 {
-                                    AudioClip jiggedAudio = bundle.LoadAsset<AudioClip>("assets/keep_em_coming.mp3");
-                                    if (jiggedAudio != null)
+                                    AudioClip replacementClip = bundle.LoadAsset<AudioClip>("assets/keep_em_coming.mp3");
+                                    if (replacementClip != null)
                                     {
-                                        audioSource.clip = jiggedAudio;
+                                        audioSource.clip = replacementClip;
                                         // Play is needed because the source may already have
                                         // started with the original clip; changing the clip stops
                                         // it. The name check above prevents a restart on every
